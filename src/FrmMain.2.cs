@@ -226,7 +226,7 @@ namespace GenericHid
                 }
         
                 /// <summary>
-                /// Must use exactly the same indices as InitKeysbtn, because FillBtn and Clearall
+                /// Must use exactly the same indices as InitKeysbtn, because KeyStatusDisplay and Clearall
                 /// colour keybtn[i] and keylab[i] as a pair.
                 /// </summary>
                 public void InitKeyslab()
@@ -354,7 +354,7 @@ namespace GenericHid
                 /// and 3 is yellow (out of limits). Hidden keys keep their colour, so they never
                 /// count toward the pass total.
                 /// </summary>
-                private void FillBtn(int keynum, int drawmode)
+                private void KeyStatusDisplay(int keynum, int drawmode)
                 {
                     //填充按键
                     if (isFillKey == true)
@@ -507,7 +507,7 @@ namespace GenericHid
                             this.labResult.Visible = true;
                             // The chosen mode is saved to the database file so that it can be
                             // restored as the current mode.
-                            _xml.EditCurrentMode(m_sDatabaseDir, "1");
+                            _xml.EditCurrentMode(Date_BootTriger_Dir, "1");
                             break;
         
                         case 2://水平测试
@@ -538,7 +538,7 @@ namespace GenericHid
                             this.groupTest.Visible = false;
                             this.groupTest.Location = new Point(625, 33);
                             this.labResult.Location = new Point(745, 33);
-                            _xml.EditCurrentMode(m_sDatabaseDir, "2");
+                            _xml.EditCurrentMode(Date_BootTriger_Dir, "2");
                             break;
                     }
                     // ModPass receives the mode left by the case above; for an unknown tag, mode
@@ -788,7 +788,7 @@ namespace GenericHid
                 private void chkAutoCheckData_Click(object sender,System.EventArgs e)
                 {
                     Clearall();
-                    _xml.ReadDataBase(m_sDatabaseDir);
+                    _xml.ReadDataBase(Date_BootTriger_Dir);
                     CurMinData = Convert.ToInt16(_xml.Curmindata);
                     CurMaxData = Convert.ToInt16(_xml.Curmaxdata);
                     _common.UnInsertHook();
@@ -873,7 +873,7 @@ namespace GenericHid
                 private void chkData_Click(object sender,System.EventArgs e)
                 {
                     Clearall();
-                    _xml.ReadDataBase(m_sDatabaseDir);
+                    _xml.ReadDataBase(Date_BootTriger_Dir);
                     CurMyData = Convert.ToInt16(_xml.Curmydata);
                     _common.UnInsertHook();
         
@@ -940,8 +940,14 @@ namespace GenericHid
                     this.kC320UToolStripMenuItem.Checked = true;
                 }
 
+        /// <summary>
+        /// Shows every key again at its stored place, then applies the layout of the model.
+        /// </summary>
         private void ModPass(int mode, int tag)
         {
+            isPass = 0;
+            KeyBoardVisble();
+            KeyMode(mode);
         }
 
         /// <summary>
@@ -961,7 +967,7 @@ namespace GenericHid
                                 // Only these indices stay visible, and isPass is set to their
                                 // count, so Pass requires every listed key and no others. Every
                                 // index must be below KeysNum.
-                                int[] referKey = new int[] { 1, 33, 0, 50, 22, 87, 64, 21, 14, 77, 73, 96, 97, 98, 100, 72 };
+                                int[] referKey = new int[] { 58, 43, 41, 57, 94, 83, 29, 93, 91, 71, 227, 56, 35, 34, 55, 89 };
 
                                 isPass = referKey.Length;
 
@@ -1053,7 +1059,7 @@ namespace GenericHid
                         case 2:
                             if (rbtnPCB.Checked == true)
                             {
-                                int[] referKey = new int[] { 1, 33, 0, 50, 22, 87, 64, 21, 14, 77, 73, 96, 97, 98, 100, 72 };
+                                int[] referKey = new int[] { 58, 43, 41, 57, 94, 83, 29, 93, 91, 71, 227, 56, 35, 34, 55, 89 };
 
                                 isPass = referKey.Length;
 

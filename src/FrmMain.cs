@@ -145,9 +145,14 @@ public partial class FrmMain : Form
                             else if (GlobalItputBuffer[1] == (byte)3)
                             {
                                 // WParam 6 makes the UI thread run GetSensor. GetSensor reads
-                                // GlobalItputBuffer at that later time, which this thread may
-                                // already be overwriting with the next report.
+                                // GlobalItputBuffer at that later time, so the next report is
+                                // read only once OnMyCUSTOM has run.
+                                sensorPending = true;
                                 FileIO.PostMessage(MainHandle, 0x465, 0x6, 0);
+                                while (sensorPending && !endthread)
+                                {
+                                    Thread.Sleep(1);
+                                }
                             }
                             break;
                         // A timeout cancels the outstanding read so the next iteration can issue a
@@ -204,6 +209,7 @@ public partial class FrmMain : Form
         {
 
         }
+        sensorPending = false;
 
     }
     /// <summary>
@@ -268,6 +274,9 @@ public partial class FrmMain : Form
         try
         {
             InitKeyData();
+            InitKeysbtn();
+            InitKeyslab();
+            LoadFileName();
 
             String DisplayData = string.Empty;
             string REd_DBs = string.Empty;
@@ -293,8 +302,15 @@ public partial class FrmMain : Form
             PID_Data = int.Parse(_xml.PID_XData,System.Globalization.NumberStyles.AllowHexSpecifier);
             MI_Data = _xml.MI_XData;
             COL_Data = _xml.COL_XData;
+            CurMinData = Convert.ToInt16(_xml.Curmindata);
+            CurMaxData = Convert.ToInt16(_xml.Curmaxdata);
+            CurMyData = Convert.ToInt16(_xml.Curmydata);
 
-            FindTheHid();
+            // With no keyboard, timer2 waits for it, triggers it and closes the window.
+            if (!FindTheHid())
+            {
+                timer2.Enabled = true;
+            }
         }
         catch (Exception )
         {
@@ -354,6 +370,7 @@ public partial class FrmMain : Form
     {
         try
         {
+            SaveFileName();
             Shutdown();
         }
         catch (Exception )
@@ -974,9 +991,21 @@ public partial class FrmMain : Form
                     KeyStatusDisplay(temp, 3);
                 }
                 sensor_R[GlobalItputBuffer[i - 16]] = GlobalItputBuffer[i];
+                sensor[GlobalItputBuffer[i - 16]] = GlobalItputBuffer[i];
+                if (rabtnTwo.Checked)
+                {
+                    sensor_D[GlobalItputBuffer[i - 16]] = GlobalItputBuffer[i];
+                }
+                else if (rabtnThree.Checked)
+                {
+                    sensor_B[GlobalItputBuffer[i - 16]] = GlobalItputBuffer[i];
+                }
              
             }           
             DisplaySensor();
+            SaveSensortoList();
+            ShowWrongKey();
+            IsOKKey();
         }
 
     }
@@ -1238,18 +1267,34 @@ public partial class FrmMain : Form
     private void rabtnOne_CheckedChanged(System.Object sender, System.EventArgs e)
     {
         ClearData();
+        if (rabtnOne.Checked)
+        {
+            mode = 1;
+        }
     }
 
     private void rabtnTwo_CheckedChanged(object sender, EventArgs e)
     {
+        if (rabtnTwo.Checked)
+        {
+            mode = 2;
+        }
     }
 
     private void rabtnThree_CheckedChanged(object sender, EventArgs e)
     {
+        if (rabtnThree.Checked)
+        {
+            mode = 3;
+        }
     }
 
     private void rabtnZero_CheckedChanged(System.Object sender, System.EventArgs e)
     {
+        if (rabtnZero.Checked)
+        {
+            mode = 0;
+        }
         ClearData();
         Clearall();
     }
@@ -1381,6 +1426,7 @@ public partial class FrmMain : Form
         {
             btnStart.Text = "停止记录";
             isStartSave = true;
+            timer3.Enabled = true;
             chkAutoCircle.Enabled = true;
         }
         else if (btnStart.Text == "停止记录")
@@ -1451,6 +1497,7 @@ public partial class FrmMain : Form
     {
         if (chkAutoCircle.Checked)
         {
+            timer4.Enabled = true;
         }
         else
         {
@@ -1545,6 +1592,7 @@ public partial class FrmMain : Form
                 SetOutData(SetMode);
 
                 ischeckok = true;
+                timer5.Enabled = true;
             }
         }
     }
