@@ -154,8 +154,8 @@ namespace GenericHid
             btnM3 = AddKey("Vol+", 18, 0, out labM3);
             btnM4 = AddKey("Mute", 19, 0, out labM4);
             btnMR = AddKey("Stop", 20, 0, out labMR);
-            btnLightUp = AddKey("Light+", 21, 0, out labLightUp);
-            btnLightDown = AddKey("Light-", 22, 0, out labLightDown);
+            btnLightUp = AddKey("Lt+", 21, 0, out labLightUp);
+            btnLightDown = AddKey("Lt-", 22, 0, out labLightDown);
             btnUpdot = AddKey("`", 0, 1, out labUpdot);
             btn1 = AddKey("1", 1, 1, out lab1);
             btn2 = AddKey("2", 2, 1, out lab2);
