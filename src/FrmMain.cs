@@ -276,7 +276,6 @@ public partial class FrmMain : Form
             InitKeyData();
             InitKeysbtn();
             InitKeyslab();
-            LoadFileName();
 
             String DisplayData = string.Empty;
             string REd_DBs = string.Empty;
@@ -311,6 +310,7 @@ public partial class FrmMain : Form
             {
                 timer2.Enabled = true;
             }
+            LoadFileName();
         }
         catch (Exception )
         {
@@ -370,8 +370,8 @@ public partial class FrmMain : Form
     {
         try
         {
-            SaveFileName();
             Shutdown();
+            SaveFileName();
         }
         catch (Exception )
         {
