@@ -16,7 +16,8 @@ namespace GenericHid
         //低于按下,高于松开
         private const byte TH_SIGN_DOWN_Data = 50;
         private const byte TH_SIGN_UP_Data = 100;
-        private const byte CAP_TEST_START = 10;
+        //命令4的字节10..12:命令及其参数
+        private const byte CAP_TEST_START = 13;
         private const byte CAP_TEST_SETTING_GET = 10;
 
         private const string SetMode = "SetMode";
@@ -27,6 +28,8 @@ namespace GenericHid
         private const string SetConfig = "SetConfig";
         private const string GetConfig = "GetConfig";
         private const string TMA3XX_RESET = "TMA3XX_RESET";
+        //命令4的命令号,从1起
+        private static readonly string[] OutCommands = { SetMode, ProductTestMode, ExitProductTestMode, CAPS_MODE, AutoCheck, SetConfig, TMA3XX_RESET };
 
         internal static FrmMain FrmMy;
         private static FrmMain transDefaultFormFrmMain;

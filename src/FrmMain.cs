@@ -110,9 +110,9 @@ public partial class FrmMain : Form
                             // is left untouched.
                             unencrypt_packet();
 
-                            // Byte 1 is the command echoed by the device. 1 is the identity reply
-                            // and 3 is the sensor reply; these match the commands sent by
-                            // WriteData.
+                            // Byte 1 is the command echoed by the device. 1 is the identity reply,
+                            // 3 the sensor reply and 5 the parameters; these match the commands
+                            // sent by WriteData.
                             if (GlobalItputBuffer[1] == (byte)1)
                             {
                                 // Bytes 2..9 of the identity reply hold the 8-byte keyboard ID.
@@ -142,13 +142,13 @@ public partial class FrmMain : Form
                                     mfg_sign_flag = 0;
                                 }
                             }
-                            else if (GlobalItputBuffer[1] == (byte)3)
+                            else if (GlobalItputBuffer[1] == (byte)3 || GlobalItputBuffer[1] == (byte)5)
                             {
-                                // WParam 6 makes the UI thread run GetSensor. GetSensor reads
-                                // GlobalItputBuffer at that later time, so the next report is
-                                // read only once OnMyCUSTOM has run.
+                                // WParam 6 makes the UI thread run GetSensor, and WParam 5 fills the
+                                // parameters. Both read GlobalItputBuffer at that later time, so
+                                // the next report is read only once OnMyCUSTOM has run.
                                 sensorPending = true;
-                                FileIO.PostMessage(MainHandle, 0x465, 0x6, 0);
+                                FileIO.PostMessage(MainHandle, 0x465, GlobalItputBuffer[1] == (byte)3 ? 0x6 : 0x5, 0);
                                 while (sensorPending && !endthread)
                                 {
                                     Thread.Sleep(1);
@@ -189,8 +189,8 @@ public partial class FrmMain : Form
 
     }
     /// <summary>
-    /// Handler for the custom 0x465 message. It dispatches on WParam, and only 6 (sensor report
-    /// ready) does anything. Exceptions are swallowed so that WndProc keeps running.
+    /// Handler for the custom 0x465 message. It dispatches on WParam: 6 (sensor report ready) and
+    /// 5 (parameters ready). Exceptions are swallowed so that WndProc keeps running.
     /// </summary>
     internal void OnMyCUSTOM(Message m)
     {
@@ -202,6 +202,10 @@ public partial class FrmMain : Form
             {
                 case 6:
                     GetSensor();
+                    break;
+                case 5:
+                    UpNum.Value = GlobalItputBuffer[2];
+                    DownNum.Value = GlobalItputBuffer[3];
                     break;
             }
         }
@@ -936,9 +940,21 @@ public partial class FrmMain : Form
 
 
 
+    /// <summary>
+    /// GetConfig goes as command 5. The others go as command 4, with the command in byte 10, after
+    /// the keyboard ID, and its value in byte 11: mode for SetMode, UpNum for SetConfig, whose
+    /// DownNum follows in byte 12.
+    /// </summary>
     private bool SetOutData(string data)
     {
-        return false;
+        if (data == GetConfig)
+        {
+            return WriteData(5);
+        }
+        hidOutputReport[10] = (byte)(Array.IndexOf(OutCommands, data) + 1);
+        hidOutputReport[11] = (byte)(data == SetMode ? mode : UpNum.Value);
+        hidOutputReport[12] = (byte)DownNum.Value;
+        return WriteData(4);
     }
 
     private void FrmMain_MouseDown(System.Object sender, System.Windows.Forms.MouseEventArgs e)
@@ -1571,8 +1587,7 @@ public partial class FrmMain : Form
         AutoCheckMode();
     }
     /// <summary>
-    /// Runs only when a device is shown as connected and no earlier check has succeeded. SetOutData
-    /// sends nothing, so only the local flags change.
+    /// Runs only when a device is shown as connected and no earlier check has succeeded.
     /// </summary>
     private void AutoCheckMode()
     {

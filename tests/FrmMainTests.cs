@@ -121,6 +121,25 @@ namespace GenericHid.Tests
         }
 
         [Fact]
+        public void Parameters_AreKeptByTheKeyboard_AndReadBack()
+        {
+            using (App app = new App("41 150"))
+            {
+                Button apply = app.Get<Button>("btnApply");
+                NumericUpDown up = app.Get<NumericUpDown>("UpNum");
+                NumericUpDown down = app.Get<NumericUpDown>("DownNum");
+                apply.PerformClick();
+                up.Value = 40;
+                down.Value = 60;
+                apply.PerformClick();
+                up.Value = 0;
+                down.Value = 0;
+                app.Get<Button>("btnGetSetup").PerformClick();
+                Assert.True(App.Pump(() => up.Value == 40 && down.Value == 60));
+            }
+        }
+
+        [Fact]
         public void SensorReport_ColoursTheKey_AndShowsItsValue()
         {
             using (App app = new App("41 10"))

@@ -44,6 +44,13 @@ static const unsigned char key[64] = {
 
 static const unsigned char keyboard_id[8] = { 0x4B, 0x43, 0x33, 0x32, 0x30, 0x55, 0x1A, 0xC7 };
 
+/* Command 4's commands, numbered from 1 in byte 10 (FrmMain.OutCommands). */
+static const char *const command_names[] = { "SetMode", "ProductTestMode", "ExitProductTestMode", "CAPS_MODE", "AutoCheck", "SetConfig", "TMA3XX_RESET" };
+
+/* The two parameters that SetConfig sets and command 5 reads, as the keyboard starts. */
+static const unsigned char initial_parameters[2] = { 100, 50 };
+static unsigned char parameters[2] = { 100, 50 };
+
 typedef struct {
     uintptr_t Internal, InternalHigh;
     uint32_t Offset, OffsetHigh;
@@ -317,20 +324,52 @@ BOOL CancelIo(HANDLE handle)
     return 1;
 }
 
-/* Command 1 gets the identity reply, command 3 the sensor reports. */
+/* Byte 1 = 5, bytes 2 and 3 the parameters. */
+static void send_parameters(void)
+{
+    unsigned char report[REPORT_LENGTH] = { 0 };
+
+    report[1] = 5;
+    memcpy(report + 2, parameters, sizeof parameters);
+    send_report(report);
+}
+
+/* Command 4 carries one of command_names and its values in bytes 10..12; it prints them. */
+static void run_command(const unsigned char *buffer)
+{
+    int number = buffer[10] ^ key[10], first = buffer[11] ^ key[11], second = buffer[12] ^ key[12];
+    const char *name = number >= 1 && number <= 7 ? command_names[number - 1] : "?";
+
+    fprintf(stderr, " %s", name);
+    if (strcmp(name, "SetMode") == 0)
+        fprintf(stderr, " %d", first);
+    else if (strcmp(name, "SetConfig") == 0) {
+        fprintf(stderr, " %d %d", first, second);
+        parameters[0] = first;
+        parameters[1] = second;
+    } else if (strcmp(name, "TMA3XX_RESET") == 0)
+        memcpy(parameters, initial_parameters, sizeof parameters);
+}
+
+/* Command 1 gets the identity reply, command 3 the sensor reports, command 5 the parameters. */
 BOOL WriteFile(HANDLE handle, const unsigned char *buffer, uint32_t length, uint32_t *written, OVERLAPPED *overlapped)
 {
     BOOL ok;
 
     pthread_mutex_lock(&lock);
-    ok = handle == device && device && length > 1;
+    ok = handle == device && device && length > 12;
     if (ok) {
         int command = buffer[1] ^ key[1];
-        fprintf(stderr, "keyboard: command %d\n", command);
+        fprintf(stderr, "keyboard: command %d", command);
+        if (command == 4)
+            run_command(buffer);
+        fprintf(stderr, "\n");
         if (command == 1)
             send_identity();
         else if (command == 3)
             send_sensor_reports();
+        else if (command == 5)
+            send_parameters();
         *written = length;
     }
     pthread_mutex_unlock(&lock);
