@@ -45,8 +45,8 @@ namespace GenericHid
                 }
         
                 /// <summary>
-                /// The hook is removed on every click, even when ChkBoxDevice is unchecked, and
-                /// this handler never installs it again.
+                /// The hook is removed while UpNum and DownNum are edited, and installed again
+                /// afterwards in normal test mode, as rbtnTest has it.
                 /// </summary>
                 private void btnApply_Click(object sender,System.EventArgs e)
                 {
@@ -71,6 +71,10 @@ namespace GenericHid
                             // pressed confirm.
                             SetOutData(SetConfig);
                         }
+                    }
+                    if (this.btnApply.Text == "修改参数" && this.ToolStripNormal.Checked && this.rbtnTest.Checked)
+                    {
+                        this._common.InsertHook(new Common.HookProc(KeyboardHookProc));
                     }
         
                 }
@@ -1040,9 +1044,8 @@ namespace GenericHid
                                 labdowndot.Location = new System.Drawing.Point(365 + x0, 233 - y0);
                                 int keyHeight = btnM.Height;
 
-                                // Adds one key height to btnPad1 each time this branch runs, so
-                                // entering this mode repeatedly makes the button taller each time.
-                                btnPad1.Height = keyHeight + btnPad1.Height;
+                                // btnPad1 spans two rows, two key heights.
+                                btnPad1.Height = keyHeight + keyHeight;
                                 btnPad1.Location = new System.Drawing.Point(407 + x0, 175 - y0);
                                 labPad1.Location = new System.Drawing.Point(409 + x0, 194 - y0);
                             }
@@ -1130,7 +1133,7 @@ namespace GenericHid
                                 labdowndot.Location = new System.Drawing.Point(365 + x0, 233 - y0);
                                 int keyHeight = btnM.Height;
 
-                                btnPad1.Height = keyHeight + btnPad1.Height;
+                                btnPad1.Height = keyHeight + keyHeight;
                                 btnPad1.Location = new System.Drawing.Point(407 + x0, 175 - y0);
                                 labPad1.Location = new System.Drawing.Point(409 + x0, 194 - y0);
                             }

@@ -77,8 +77,10 @@ namespace GenericHid
         }
         private void 设置ToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            RowdataFrom rowdata = new RowdataFrom();
-            rowdata.ShowDialog();
+            using (RowdataFrom rowdata = new RowdataFrom())
+            {
+                rowdata.ShowDialog();
+            }
         }
 
         protected override void Dispose(bool disposing)

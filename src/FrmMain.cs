@@ -649,7 +649,7 @@ public partial class FrmMain : Form
             REdelaycount--;
 
         }
-        if (REdelaycount == 0)
+        if (endthread)
         {
             return false;
         }
@@ -868,8 +868,6 @@ public partial class FrmMain : Form
             HIDOverlapped.EventHandle = hEventObject;
 
             // Allocate memory pointed to by ptrHIDOverlapped.
-            ptrHIDOverlapped = Marshal.AllocHGlobal(OutputReport.Length);
-            // Allocate memory pointed to by ptrHIDOverlapped.
             ptrHIDOverlapped = Marshal.AllocHGlobal(Marshal.SizeOf(HIDOverlapped));
 
             // Copy the contents of the OverLapped structure to unmanaged memory pointed to by ptrHIDOverlapped.
@@ -926,9 +924,13 @@ public partial class FrmMain : Form
             {
                 //Write a report to the device.
                 WriteSuccess = FileIO.WriteFile(hidHandle, hidOutputReport, OutputReport.Length, ref numberOfBytesWritten, ptrHIDOverlapped);
+                // The write must be over before its overlapped block is freed below.
+                FileIO.GetOverlappedResult(hidHandle, ptrHIDOverlapped, ref numberOfBytesWritten, true);
 
                 Hid.CloseHandle(HidOverlapped.hEvent);
             }
+            Marshal.FreeHGlobal(ptrHIDOverlapped);
+            Hid.CloseHandle(hEventObject);
 
         }
         return WriteSuccess;
@@ -1337,6 +1339,12 @@ public partial class FrmMain : Form
         {
             string fileName = myFileDialog.FileName;
             XlsFilename = System.IO.Path.GetFileNameWithoutExtension(fileName);
+            // The samples so far are written to OutPut under the chosen name, then copied to the chosen folder.
+            string outName = _common.OutPutFile + XlsFilename + ".xls";
+            if (SaveDataToExcel(CurrentIndexList, CurrentValueList) && System.IO.Path.GetFullPath(fileName) != outName)
+            {
+                System.IO.File.Copy(outName, fileName, true);
+            }
         } 
     }
     /// <summary>
@@ -1391,7 +1399,8 @@ public partial class FrmMain : Form
 
             if (!isClose)
             {
-                for (int i = 0; i < indexList.Count; i++)
+                // A stop within the auto cycle can leave a time without its values; it is dropped.
+                for (int i = 0; i < indexList.Count && i < valueList.Count; i++)
                 {
                     sheet.Cells.AddValueCellXF(i + 2, 1, indexList[i], xf1);
                     for (int j = 0; j < sensor.Length; j++)
@@ -1474,21 +1483,12 @@ public partial class FrmMain : Form
             else if (chkAutoCircle.Checked)
             {
                 inputcircle = 0;
-                switch (mode)
-                {
-                    case 1:
-                        XlsFilename = "G10C_RAWDATA_Stop_" + savecount;
-                        SaveDataToExcel(RDIndexList, RDValueList);
-                        break;
-                    case 2:
-                        XlsFilename = "G10C_DIFFCOUNT_Stop_" + savecount;
-                        SaveDataToExcel(DCIndexList, DCValueList);
-                        break;
-                    case 3:
-                        XlsFilename = "G10C_BASELINE_Stop_" + savecount;
-                        SaveDataToExcel(BLIndexList, BLValueList);
-                        break;
-                }
+                XlsFilename = "G10C_RAWDATA_Stop_" + savecount;
+                SaveDataToExcel(RDIndexList, RDValueList);
+                XlsFilename = "G10C_DIFFCOUNT_Stop_" + savecount;
+                SaveDataToExcel(DCIndexList, DCValueList);
+                XlsFilename = "G10C_BASELINE_Stop_" + savecount;
+                SaveDataToExcel(BLIndexList, BLValueList);
                 RDIndexList.Clear();
                 DCIndexList.Clear();
                 BLIndexList.Clear();

@@ -100,10 +100,12 @@ namespace GenericHid.Tests
             {
                 foreach (Form dialog in Application.OpenForms)
                 {
-                    if (handled < acts.Length && dialog.Modal && !seen.Contains(dialog))
+                    if (dialog.Modal && !seen.Contains(dialog))
                     {
                         seen.Add(dialog);
-                        Action<Form> act = acts[handled++];
+                        // One that no act expects is closed and counted, so the test fails rather than waits.
+                        Action<Form> act = handled < acts.Length ? acts[handled] : delegate(Form unexpected) { unexpected.Close(); };
+                        handled++;
                         dialog.BeginInvoke(new MethodInvoker(delegate { act(dialog); }));
                         break;
                     }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -128,10 +130,14 @@ namespace GenericHid.Tests
                 Button apply = app.Get<Button>("btnApply");
                 NumericUpDown up = app.Get<NumericUpDown>("UpNum");
                 NumericUpDown down = app.Get<NumericUpDown>("DownNum");
+                FieldInfo hook = typeof(Common).GetField("hHook", BindingFlags.NonPublic | BindingFlags.Static);
+                app.Get<ToolStripMenuItem>("ToolStripNormal").PerformClick();
                 apply.PerformClick();
+                Assert.Equal(IntPtr.Zero, (IntPtr)hook.GetValue(null));
                 up.Value = 40;
                 down.Value = 60;
                 apply.PerformClick();
+                Assert.NotEqual(IntPtr.Zero, (IntPtr)hook.GetValue(null));
                 up.Value = 0;
                 down.Value = 0;
                 app.Get<Button>("btnGetSetup").PerformClick();
@@ -216,6 +222,11 @@ namespace GenericHid.Tests
             }
         }
 
+        private static IEnumerable<T> Find<T>(Control parent) where T : Control
+        {
+            return parent.Controls.OfType<T>().Concat(parent.Controls.Cast<Control>().SelectMany(c => Find<T>(c)));
+        }
+
         private static ISheet ReadXls(string name)
         {
             using (FileStream file = File.OpenRead(new Common().OutPutFile + name + ".xls"))
@@ -249,6 +260,18 @@ namespace GenericHid.Tests
                 AssertRecording("G10C_RAWDATA_" + (savecount + 1), 60, 150);
 
                 Assert.True(App.Pump(() => app.Get<int>("inputcount") >= 3));
+                string chosen = Path.Combine(Path.GetTempPath(), "GenericHid.Tests.chosen.xls");
+                File.Delete(chosen);
+                App.Modal(() => app.Get<Button>("btnSave").PerformClick(), dialog =>
+                {
+                    ComboBox name = Find<ComboBox>(dialog).First(c => c.Text == "");
+                    name.Text = chosen;
+                    Find<Button>(dialog).First(b => b.Text == "Save").PerformClick();
+                });
+                using (FileStream file = File.OpenRead(chosen))
+                {
+                    Assert.Equal(app.Get<int>("inputcount"), new HSSFWorkbook(file).GetSheetAt(0).LastRowNum);
+                }
                 btnStart.PerformClick();
                 Assert.Equal("开始记录", btnStart.Text);
                 ISheet stop = ReadXls("G10C_RAWDATA_Stop_" + (savecount + 2));
@@ -273,6 +296,14 @@ namespace GenericHid.Tests
                 foreach (string name in new string[] { "RAWDATA", "DIFFCOUNT", "BASELINE" })
                 {
                     AssertRecording("G10C_Auto_" + name + "_" + (saveautocount + 1), 60, 150);
+                }
+
+                Assert.True(App.Pump(() => app.Get<int>("inputcircle") % 3 == 1 && app.Get<int>("inputcircle") > 3));
+                int samples = app.Get<int>("inputcircle") / 3;
+                App.Modal(() => app.Get<Button>("btnStart").PerformClick());
+                foreach (string name in new string[] { "RAWDATA", "DIFFCOUNT", "BASELINE" })
+                {
+                    AssertRecording("G10C_" + name + "_Stop_" + app.Get<int>("savecount"), samples, 150);
                 }
             }
         }
