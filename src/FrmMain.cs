@@ -23,7 +23,6 @@ public partial class FrmMain : Form
     public void MyThreadMethod(object FormHandle)
     {
         // Local Variables
-        IntPtr formHandle = (IntPtr)FormHandle;
         // Auto-reset event with no initial signal, so each ReadFile completion wakes exactly one
         // wait. It is reused across every iteration of the loop.
         IntPtr hEventObject = IntPtr.Zero; // Created by CreateEvent.
@@ -35,22 +34,10 @@ public partial class FrmMain : Form
         int numberOfBytesRead = 0; // Number of bytes returned by ReadFile 
         IntPtr ptrHIDOverlapped = IntPtr.Zero; // Points to an instance of HIDOverlapped format.
         int WaitResult = 0;
-        bool Result;
         int ctr;
-        int callerThreadId;
 
         // Local declarations 
         byte[] InputReport = null;
-        // Buffer for reports input over the control pipe.
-        byte[] InputBuffer = null;
-        string MsgString;
-        int bytesread;
-
-        int eventidx;
-        int buffsize;
-        byte reporttype;
-        byte[] timeout = new byte[8];
-        int scantimeout;
 
         // Any exception ends the thread silently. The event handle and both HGlobal blocks are not
         // released on any path shown here.
@@ -59,7 +46,6 @@ public partial class FrmMain : Form
 
             // Set up the structures, objects for file access calls.
             InputReport = new byte[MyHid.Capabilities.InputReportByteLength];
-            InputBuffer = new byte[MyHid.Capabilities.InputReportByteLength];
 
             // Create the event object that will be used to signal
             // that ReadFile has completed result.
@@ -88,7 +74,7 @@ public partial class FrmMain : Form
                 {
                     // The return value is ignored. An overlapped read normally returns false with
                     // a pending status, so completion is judged only by the wait below.
-                    Result = FileIO.ReadFile(hidHandle, ptrHIDInputReport, InputReport.Length, ref numberOfBytesRead, ptrHIDOverlapped);
+                    FileIO.ReadFile(hidHandle, ptrHIDInputReport, InputReport.Length, ref numberOfBytesRead, ptrHIDOverlapped);
 
                     // 200 ms bounds how long endthread can go unnoticed. It also bounds how long a
                     // read may stay outstanding before CancelIo.
@@ -113,7 +99,7 @@ public partial class FrmMain : Form
                             // Byte 1 is the command echoed by the device. 1 is the identity reply,
                             // 3 the sensor reply and 5 the parameters; these match the commands
                             // sent by WriteData.
-                            if (GlobalItputBuffer[1] == (byte)1)
+                            if (GlobalItputBuffer[1] == 1)
                             {
                                 // Bytes 2..9 of the identity reply hold the 8-byte keyboard ID.
                                 // WriteData echoes it back through mfg_sign_fill once the sign is
@@ -134,7 +120,7 @@ public partial class FrmMain : Form
                                     Thread.Sleep(20);
                                     // Once set, WriteData copies the keyboard ID into every
                                     // non-identity command.
-                                    mfg_sign_flag = (byte)1;
+                                    mfg_sign_flag = 1;
 
                                 }
                                 else//Manufacturer sign ng
@@ -142,13 +128,13 @@ public partial class FrmMain : Form
                                     mfg_sign_flag = 0;
                                 }
                             }
-                            else if (GlobalItputBuffer[1] == (byte)3 || GlobalItputBuffer[1] == (byte)5)
+                            else if (GlobalItputBuffer[1] == 3 || GlobalItputBuffer[1] == 5)
                             {
                                 // WParam 6 makes the UI thread run GetSensor, and WParam 5 fills the
                                 // parameters. Both read GlobalItputBuffer at that later time, so
                                 // the next report is read only once OnMyCUSTOM has run.
                                 sensorPending = true;
-                                FileIO.PostMessage(MainHandle, 0x465, GlobalItputBuffer[1] == (byte)3 ? 0x6 : 0x5, 0);
+                                FileIO.PostMessage(MainHandle, 0x465, GlobalItputBuffer[1] == 3 ? 0x6 : 0x5, 0);
                                 while (sensorPending && !endthread)
                                 {
                                     Thread.Sleep(1);
@@ -159,14 +145,14 @@ public partial class FrmMain : Form
                         // fresh one. Without this, reads would pile up on the handle.
                         case Hid.WAIT_TIMEOUT:
 
-                            if (!(System.Convert.ToBoolean(hidHandle.IsClosed)))
+                            if (!hidHandle.IsClosed)
                             {
                                 FileIO.CancelIo(hidHandle);
                             }
 
                             break;
                         default:
-                            if (!(System.Convert.ToBoolean(hidHandle.IsClosed)))
+                            if (!hidHandle.IsClosed)
                             {
                                 FileIO.CancelIo(hidHandle);
                             }
@@ -197,8 +183,7 @@ public partial class FrmMain : Form
 
         try
         {
-            int tmsg= m.WParam.ToInt32();
-            switch (tmsg)
+            switch (m.WParam.ToInt32())
             {
                 case 6:
                     GetSensor();
@@ -224,9 +209,7 @@ public partial class FrmMain : Form
     {
         ushort high = System.Convert.ToUInt16(a);
         ushort low = System.Convert.ToUInt16(b);
-        int Longvar = (int)(high << 16 | low);
-
-        return Longvar;
+        return high << 16 | low;
 
     }
     /// <summary>
@@ -261,8 +244,6 @@ public partial class FrmMain : Form
                 okkey[ctr] = 0;
 
             }
-
-            int height = keyboard.Location.Y;
         }
         catch (Exception )
         {
@@ -281,9 +262,6 @@ public partial class FrmMain : Form
             InitKeysbtn();
             InitKeyslab();
 
-            String DisplayData = string.Empty;
-            string REd_DBs = string.Empty;
-
             MainHandle = Handle;
             //Fill in initial values for VID and PID
             //***
@@ -297,7 +275,7 @@ public partial class FrmMain : Form
 
             Date_BootTriger_Dir = _common.BootTrigerini + "BootTriger.xml";
             _xml.CreateDataBaseXML(Date_BootTriger_Dir, "1", "1", txtVendorID.Text, txtProductID.Text, "PRODUCT");
-            REd_DBs = _xml.ReadDataBase(Date_BootTriger_Dir);
+            _xml.ReadDataBase(Date_BootTriger_Dir);
 
             // Hex parse without a "0x" prefix. An invalid value throws and is swallowed by the
             // catch below, which skips FindTheHid.
@@ -330,12 +308,12 @@ public partial class FrmMain : Form
     {
         try
         {
-            if(m.Msg==(int)Hid.WM_DEVICECHANGE)
+            if(m.Msg==Hid.WM_DEVICECHANGE)
             {
                 OnDeviceChange(m);  
             }
 
-            if (m.Msg == (int)0x465)
+            if (m.Msg == 0x465)
             { 
                 if (m.LParam.ToInt32() == 100)
                 {
@@ -453,7 +431,7 @@ public partial class FrmMain : Form
         int numberOfInputBuffers = 0;
         try
         {
-            bool success = MyHid.GetNumberOfInputBuffers(hidHandle, ref numberOfInputBuffers);
+            MyHid.GetNumberOfInputBuffers(hidHandle, ref numberOfInputBuffers);
         }
         catch (Exception )
         {
@@ -509,10 +487,8 @@ public partial class FrmMain : Form
     internal static void DisplayException(string moduleName, Exception e)
     {
         string Message = null;
-        string Caption = null;
 
         Message = "Exception: " + e.Message + "\r\n" + "Module: " + moduleName + "\r\n" + "Method: " + e.TargetSite.Name;
-        Caption = "Unexpected Exception";
         System.Diagnostics.Debug.Write(Message);
     }
 
@@ -748,9 +724,7 @@ public partial class FrmMain : Form
     public void mfg_sign_fill()
     {
         byte ctr;
-        byte ckm;
 
-        ckm = 0;
         for (ctr = 0; ctr < 8; ctr++)
         {
             hidOutputReport[ctr + 2] = Keyboard_ID[ctr];
@@ -823,14 +797,12 @@ public partial class FrmMain : Form
     //***
     public bool WriteData(int command)
     {
-        uint OverlappedValue = 0;
-        uint BytesToWrite = 64;
         // Local variables   
 
         hidOutputReport[0] = 0;
 
         bool WriteSuccess = false;
-        byte bytenum = (byte)0;
+        byte bytenum = 0;
 
         IntPtr hEventObject = IntPtr.Zero; // Created by CreateEvent.
         var HIDOverlapped = new System.Threading.NativeOverlapped();
@@ -838,8 +810,6 @@ public partial class FrmMain : Form
 
         var HidOverlapped = new Hid.OVERLAPPED() ;
 
-        int ctr;
-        int Result;
         int numberOfBytesWritten = 0;
 
         //Make sure a device is attached
@@ -848,14 +818,10 @@ public partial class FrmMain : Form
             // Local variables   
             byte[] OutputReport = null;
             // Buffer for reports sent over the control pipe.
-            byte[] InputReport = null; // Buffer for reports arriving over the control pipe.
-            string MsgString;
-            int ctr1;
 
 
             // Set up the structures and objects required for this routine.
             OutputReport = new byte[MyHid.Capabilities.OutputReportByteLength];
-            InputReport = new byte[MyHid.Capabilities.InputReportByteLength];
 
 
             // Create the event object that will be used 
@@ -880,26 +846,26 @@ public partial class FrmMain : Form
 
             hidOutputReport[0] = 0x04;
 
-            hidOutputReport[1] = (byte)0x01;
+            hidOutputReport[1] = 0x01;
 
             switch (command)
             {
                 // bytenum is where random padding starts. For command 1, only byte 1 is kept, so
                 // the ID bytes 2..9 are random. Other commands keep bytes up to the named offset.
                 case 0x01:
-                    hidOutputReport[1] = (byte)0x01;
+                    hidOutputReport[1] = 0x01;
                     bytenum = 2;
                     break;
                 case 3:
-                    hidOutputReport[1] = (byte)0x03;
+                    hidOutputReport[1] = 0x03;
                     bytenum = CAP_TEST_START;
                     break;
                 case 4:
-                    hidOutputReport[1] = (byte)0x04;
+                    hidOutputReport[1] = 0x04;
                     bytenum = CAP_TEST_START;
                     break;
                 case 5:
-                    hidOutputReport[1] = (byte)0x05;//setting
+                    hidOutputReport[1] = 0x05;//setting
                     bytenum = CAP_TEST_SETTING_GET;
                     break;
 
@@ -911,7 +877,7 @@ public partial class FrmMain : Form
 
             // The identity request never carries the ID. Other commands carry it only after the
             // device's sign has passed the check.
-            if ((hidOutputReport[1] != (byte)0x01) && (mfg_sign_flag == 1))
+            if ((hidOutputReport[1] != 0x01) && (mfg_sign_flag == 1))
             {
                 mfg_sign_fill();
             }
@@ -969,9 +935,8 @@ public partial class FrmMain : Form
     /// </summary>
     private void GetSensor()
     {
-        byte[] buffper = new byte[65];
         byte temp = 0;
-        if (GlobalItputBuffer[1] == (byte)3)
+        if (GlobalItputBuffer[1] == 3)
         {
             for (int i = 18; i < 34; i++)
             {
@@ -1083,7 +1048,7 @@ public partial class FrmMain : Form
 
                        for (int i = 0; i < sensorcount; i++)
                        {
-                           singleSampleData.Add((int)sensor[i]);
+                           singleSampleData.Add(sensor[i]);
                        }
                        CurrentValueList.Add(singleSampleData);
                    }
@@ -1134,7 +1099,7 @@ public partial class FrmMain : Form
                            BLIndexList.Add(t.ToLongDateString() + t.ToLongTimeString() + "_B");
                            for (int i = 0; i < sensorcount; i++)
                            {
-                               _temp6.Add((int)sensor_D[i]);
+                               _temp6.Add(sensor_D[i]);
                            }
                            DCValueList.Add(_temp6);
 
@@ -1144,7 +1109,7 @@ public partial class FrmMain : Form
                            RDIndexList.Add(t.ToLongDateString() + t.ToLongTimeString() + "_R");
                            for (int i = 0; i < sensorcount; i++)
                            {
-                               _temp4.Add((int)sensor_B[i]);
+                               _temp4.Add(sensor_B[i]);
                            }
                            BLValueList.Add(_temp4);
 
@@ -1154,7 +1119,7 @@ public partial class FrmMain : Form
                            DCIndexList.Add(t.ToLongDateString() + t.ToLongTimeString() + "_D");
                            for (int i = 0; i < sensorcount; i++)
                            {
-                               _temp2.Add((int)sensor_R[i]);
+                               _temp2.Add(sensor_R[i]);
                            }
                            RDValueList.Add(_temp2);
                            break;
@@ -1168,7 +1133,7 @@ public partial class FrmMain : Form
                // This completes the diff-count list.
                for (int i = 0; i < sensorcount; i++)
                {
-                   _temp6.Add((int)sensor_D[i]);
+                   _temp6.Add(sensor_D[i]);
                }
                DCValueList.Add(_temp6); 
 
@@ -1265,8 +1230,7 @@ public partial class FrmMain : Form
             sensor[ctr] = 0;
         }
 
-        // The 30 assumes TextShowKey holds at least 30 entries.
-        for (ctr = 0; ctr < 30; ctr++) TextShowKey[ctr] = string.Empty;
+        for (ctr = 0; ctr < MaxpressKeylength; ctr++) TextShowKey[ctr] = string.Empty;
         textBoxShowKey.Text = "";
     }
 
@@ -1409,7 +1373,7 @@ public partial class FrmMain : Form
                         // throws and the save fails with a message.
                         int val = ((List<int>)valueList[i])[j];
 
-                        sheet.Cells.AddValueCellXF(i + 2, j + 2, Convert.ToInt32(val), xf1);
+                        sheet.Cells.AddValueCellXF(i + 2, j + 2, val, xf1);
                     }
                 }
             }
@@ -1424,7 +1388,7 @@ public partial class FrmMain : Form
                     {
                         int val = ((List<int>)valueList[i])[j];
 
-                        sheet.Cells.AddValueCellXF(i + 1, j + 2, Convert.ToInt32(val), xf1);
+                        sheet.Cells.AddValueCellXF(i + 1, j + 2, val, xf1);
                     }
                 }
             }
