@@ -77,7 +77,7 @@ namespace GenericHid
 
         private int mode;
         private int tag;
-        private int isPass;
+        private int passKeyCount;
         private int max;
         private int isdisplay;
         private int preIndex;

@@ -435,9 +435,9 @@ namespace GenericHid
                 }
         
                 /// <summary>
-                /// Pass is shown only when the number of blue keys equals isPass exactly. If isPass
-                /// is 0, or extra keys turn blue, the result stays blank. For example, with the
-                /// 16-key list in KeyMode, 16 blue keys show Pass and 15 or 17 do not.
+                /// Pass is shown only when the number of blue keys equals passKeyCount exactly. If
+                /// passKeyCount is 0, or extra keys turn blue, the result stays blank. For example,
+                /// with the 16-key list in KeyMode, 16 blue keys show Pass and 15 or 17 do not.
                 /// </summary>
                 private void DrawPass()
                 {
@@ -453,9 +453,9 @@ namespace GenericHid
         
                             }
                         }
-                        // The isPass > 0 guard stops an unconfigured layout, where 0 keys are
+                        // The passKeyCount > 0 guard stops an unconfigured layout, where 0 keys are
                         // blue, from showing Pass immediately.
-                        if ((num == isPass) && (isPass > 0))
+                        if ((num == passKeyCount) && (passKeyCount > 0))
                         {
                             labResult.ForeColor = Color.Red;
                             labResult.Text = "Pass";
@@ -949,7 +949,7 @@ namespace GenericHid
         /// </summary>
         private void ModPass(int mode, int tag)
         {
-            isPass = 0;
+            passKeyCount = 0;
             KeyBoardVisble();
             KeyMode(mode);
         }
@@ -968,12 +968,12 @@ namespace GenericHid
                         case 2:
                             if (rbtnPCB.Checked == true)
                             {
-                                // Only these indices stay visible, and isPass is set to their
+                                // Only these indices stay visible, and passKeyCount is set to their
                                 // count, so Pass requires every listed key and no others. Every
                                 // index must be below KeysNum.
                                 int[] referKey = new int[] { 58, 43, 41, 57, 94, 83, 29, 93, 91, 71, 227, 56, 35, 34, 55, 89 };
 
-                                isPass = referKey.Length;
+                                passKeyCount = referKey.Length;
 
                                 for (int counter = 0; counter < KeysNum; counter++)
                                 {
@@ -1064,7 +1064,7 @@ namespace GenericHid
                             {
                                 int[] referKey = new int[] { 58, 43, 41, 57, 94, 83, 29, 93, 91, 71, 227, 56, 35, 34, 55, 89 };
 
-                                isPass = referKey.Length;
+                                passKeyCount = referKey.Length;
 
                                 for (int counter = 0; counter < KeysNum; counter++)
                                 {
@@ -1152,11 +1152,11 @@ namespace GenericHid
         }
 
         /// <summary>
-        /// isPass = 250 for this layout, so Pass appears only when 250 visible keys are blue.
+        /// passKeyCount = 250 for this layout, so Pass appears only when 250 visible keys are blue.
         /// </summary>
         private void KCXXX()
         {
-            isPass = 250;
+            passKeyCount = 250;
             btnM2.Visible = false;
             labM2.Visible = false;
             btnM3.Visible = false;

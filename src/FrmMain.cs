@@ -133,9 +133,9 @@ public partial class FrmMain : Form
                                 // WParam 6 makes the UI thread run GetSensor, and WParam 5 fills the
                                 // parameters. Both read GlobalItputBuffer at that later time, so
                                 // the next report is read only once OnMyCUSTOM has run.
-                                sensorPending = true;
+                                reportPending = true;
                                 FileIO.PostMessage(MainHandle, 0x465, GlobalItputBuffer[1] == 3 ? 0x6 : 0x5, 0);
-                                while (sensorPending && !endthread)
+                                while (reportPending && !endthread)
                                 {
                                     Thread.Sleep(1);
                                 }
@@ -198,7 +198,7 @@ public partial class FrmMain : Form
         {
 
         }
-        sensorPending = false;
+        reportPending = false;
 
     }
     /// <summary>
@@ -1028,9 +1028,9 @@ public partial class FrmMain : Form
        List<int> singleSampleData = new List<int>();       
 
        DateTime t = System.DateTime.Now;
-       List<int> _temp2 = new List<int>();
-       List<int> _temp4 = new List<int>();
-       List<int> _temp6 = new List<int>();
+       List<int> rdSampleData = new List<int>();
+       List<int> blSampleData = new List<int>();
+       List<int> dcSampleData = new List<int>();
        int autoidx = 0;
        if (!(chkAutoCircle.Checked))
        {
@@ -1099,9 +1099,9 @@ public partial class FrmMain : Form
                            BLIndexList.Add(t.ToLongDateString() + t.ToLongTimeString() + "_B");
                            for (int i = 0; i < sensorcount; i++)
                            {
-                               _temp6.Add(sensor_D[i]);
+                               dcSampleData.Add(sensor_D[i]);
                            }
-                           DCValueList.Add(_temp6);
+                           DCValueList.Add(dcSampleData);
 
                            break;
                        case 1:
@@ -1109,9 +1109,9 @@ public partial class FrmMain : Form
                            RDIndexList.Add(t.ToLongDateString() + t.ToLongTimeString() + "_R");
                            for (int i = 0; i < sensorcount; i++)
                            {
-                               _temp4.Add(sensor_B[i]);
+                               blSampleData.Add(sensor_B[i]);
                            }
-                           BLValueList.Add(_temp4);
+                           BLValueList.Add(blSampleData);
 
                            break;
                        case 2:
@@ -1119,9 +1119,9 @@ public partial class FrmMain : Form
                            DCIndexList.Add(t.ToLongDateString() + t.ToLongTimeString() + "_D");
                            for (int i = 0; i < sensorcount; i++)
                            {
-                               _temp2.Add(sensor_R[i]);
+                               rdSampleData.Add(sensor_R[i]);
                            }
-                           RDValueList.Add(_temp2);
+                           RDValueList.Add(rdSampleData);
                            break;
                    }
                }                             
@@ -1133,9 +1133,9 @@ public partial class FrmMain : Form
                // This completes the diff-count list.
                for (int i = 0; i < sensorcount; i++)
                {
-                   _temp6.Add(sensor_D[i]);
+                   dcSampleData.Add(sensor_D[i]);
                }
-               DCValueList.Add(_temp6); 
+               DCValueList.Add(dcSampleData); 
 
                savecount++;
                saveautocount++;
@@ -1169,9 +1169,9 @@ public partial class FrmMain : Form
                DCValueList.Clear();
                BLValueList.Clear();
 
-               _temp2.Clear();
-               _temp4.Clear();
-               _temp6.Clear();
+               rdSampleData.Clear();
+               blSampleData.Clear();
+               dcSampleData.Clear();
            }
 
        
